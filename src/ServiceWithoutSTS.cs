@@ -114,7 +114,7 @@ namespace PortableService
             using (CompaniesServiceClient client = new CompaniesServiceClient())
             {
                 GetCompanyByCodeRequestMessage requestMessage = new GetCompanyByCodeRequestMessage(RequestInfo);
-                requestMessage.Code = companyCode;
+                requestMessage.Code = vat;
                 responseMessage = client.GetCompanyByCode(requestMessage);
                 return responseMessage.QueryResult;
             }

@@ -1,0 +1,8 @@
+namespace Fenlalio.CommonLibrary.Entities.Common
+{
+    public class Country
+    {
+        public string Code { get; set; }
+        public string Name { get; set; }
+    }
+}
