@@ -161,7 +161,6 @@ namespace PortableService
             receipt.UserThatExecute = package.From.SenderUserCode;
             receipt.ProviderName = package.From.PartyName;
             receipt.BuyerCompany = package.DeliverTo.PartyName;
-            receipt.BuyerCountry = "";
             receipt.ProcedureReference = package.DeliverTo.ProcedureDocumentId;
             receipt.ProcedureUniqueIdentifier = package.RequestReference;
             receipt.DocumentReference = package.DocumentReference;

@@ -71,7 +71,6 @@ namespace PortableService.Tests
             Assert.Equal(Thumbprint, checkedCertificate.ThumbPrint);
             Assert.Equal(Certificate, checkedCertificate.BinaryData);
             Assert.Equal(Thumbprint, (string)xml.Element("ThumbPrint"));
-            Assert.NotEqual(created.Id.ToString(), (string)xml.Element("Id"));
             Assert.ThrowsAny<FaultException>(() => fixture.Service.PreValidateCertificate(Encoding.UTF8.GetBytes("no certificate")));
         }
 

@@ -18,14 +18,7 @@ namespace Fenlalio.Receiver.Entities.Documents
         public bool MustEncrypt { get; set; }
     }
 
-    public class DocumentRole
+    public class DocumentRole : ContractDocumentRole
     {
-        public long Id { get; set; }
-        public bool IsMandatory { get; set; }
-        public string RoleDescription { get; set; }
-        public string RoleFamily { get; set; }
-        public string EnvelopeName { get; set; }
-        public bool MustSign { get; set; }
-        public bool MustEncrypt { get; set; }
     }
 }
