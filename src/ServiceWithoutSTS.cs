@@ -604,9 +604,9 @@ namespace PortableService
                 fileStorageXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].File.Storage.ToString()));
                 fileXml.AppendChild(fileStorageXml);
 
-                XmlElement fileHasSerializedXml = doc.CreateElement("DocumentFileId"); //NOSONAR
-                fileHasSerializedXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].File.DocumentFileId.ToString()));
-                fileXml.AppendChild(fileHasSerializedXml);
+                XmlElement fileDocumentFileIdXml = doc.CreateElement("DocumentFileId"); //NOSONAR
+                fileDocumentFileIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].File.DocumentFileId.ToString()));
+                fileXml.AppendChild(fileDocumentFileIdXml);
 
 
                 documentNode.AppendChild(fileXml);
@@ -797,84 +797,84 @@ namespace PortableService
                     businessCertificateVersionNumberXml.AppendChild(doc.CreateTextNode("0"));
                     signatureBusinessCertificateXml.AppendChild(businessCertificateVersionNumberXml);
 
-                    XmlElement businessCertificateSubjectIdXml = doc.CreateElement("Subject"); //NOSONAR
-                    businessCertificateSubjectIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.Subject.ToString()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateSubjectIdXml);
+                    XmlElement businessCertificateSubjectXml = doc.CreateElement("Subject"); //NOSONAR
+                    businessCertificateSubjectXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.Subject.ToString()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateSubjectXml);
 
-                    XmlElement businessCertificateIssuerIdXml = doc.CreateElement("Issuer"); //NOSONAR
-                    businessCertificateIssuerIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.Issuer.ToString()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateIssuerIdXml);
+                    XmlElement businessCertificateIssuerXml = doc.CreateElement("Issuer"); //NOSONAR
+                    businessCertificateIssuerXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.Issuer.ToString()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateIssuerXml);
 
-                    XmlElement businessCertificateValidFromIdXml = doc.CreateElement("ValidFrom"); //NOSONAR
-                    businessCertificateValidFromIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.ValidFrom.ToString("o")));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateValidFromIdXml);
+                    XmlElement businessCertificateValidFromXml = doc.CreateElement("ValidFrom"); //NOSONAR
+                    businessCertificateValidFromXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.ValidFrom.ToString("o")));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateValidFromXml);
 
-                    XmlElement businessCertificateValidToIdXml = doc.CreateElement("ValidTo"); //NOSONAR
-                    businessCertificateValidToIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.ValidTo.ToString("o")));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateValidToIdXml);
+                    XmlElement businessCertificateValidToXml = doc.CreateElement("ValidTo"); //NOSONAR
+                    businessCertificateValidToXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.ValidTo.ToString("o")));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateValidToXml);
 
-                    XmlElement businessCertificateRegisterUserIdXml = doc.CreateElement("RegisterUser"); //NOSONAR
-                    businessCertificateRegisterUserIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.RegisterUser.ToString().ToLower()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateRegisterUserIdXml);
+                    XmlElement businessCertificateRegisterUserXml = doc.CreateElement("RegisterUser"); //NOSONAR
+                    businessCertificateRegisterUserXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.RegisterUser.ToString().ToLower()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateRegisterUserXml);
 
-                    XmlElement businessCertificateRegisterCompanyIdXml = doc.CreateElement("RegisterCompany"); //NOSONAR
-                    businessCertificateRegisterCompanyIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.RegisterCompany.ToString().ToLower()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateRegisterCompanyIdXml);
+                    XmlElement businessCertificateRegisterCompanyXml = doc.CreateElement("RegisterCompany"); //NOSONAR
+                    businessCertificateRegisterCompanyXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.RegisterCompany.ToString().ToLower()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateRegisterCompanyXml);
 
-                    XmlElement businessCertificateAuthenticateUserIdXml = doc.CreateElement("AuthenticateUser"); //NOSONAR
-                    businessCertificateAuthenticateUserIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.AuthenticateUser.ToString().ToLower()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateAuthenticateUserIdXml);
+                    XmlElement businessCertificateAuthenticateUserXml = doc.CreateElement("AuthenticateUser"); //NOSONAR
+                    businessCertificateAuthenticateUserXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.AuthenticateUser.ToString().ToLower()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateAuthenticateUserXml);
 
-                    XmlElement businessCertificateSignDocumentsIdXml = doc.CreateElement("SignDocuments"); //NOSONAR
-                    businessCertificateSignDocumentsIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.SignDocuments.ToString().ToLower()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateSignDocumentsIdXml);
+                    XmlElement businessCertificateSignDocumentsXml = doc.CreateElement("SignDocuments"); //NOSONAR
+                    businessCertificateSignDocumentsXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.SignDocuments.ToString().ToLower()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateSignDocumentsXml);
 
-                    XmlElement businessCertificateSignDocumentsWithRepresentationIdXml = doc.CreateElement("SignDocumentsWithRepresentation"); //NOSONAR
-                    businessCertificateSignDocumentsWithRepresentationIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.SignDocumentsWithRepresentation.ToString().ToLower()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateSignDocumentsWithRepresentationIdXml);
+                    XmlElement businessCertificateSignDocumentsWithRepresentationXml = doc.CreateElement("SignDocumentsWithRepresentation"); //NOSONAR
+                    businessCertificateSignDocumentsWithRepresentationXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.SignDocumentsWithRepresentation.ToString().ToLower()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateSignDocumentsWithRepresentationXml);
 
-                    XmlElement businessCertificateDataEncryptionIdXml = doc.CreateElement("DataEncryption"); //NOSONAR
-                    businessCertificateDataEncryptionIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.DataEncryption.ToString().ToLower()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateDataEncryptionIdXml);
+                    XmlElement businessCertificateDataEncryptionXml = doc.CreateElement("DataEncryption"); //NOSONAR
+                    businessCertificateDataEncryptionXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.DataEncryption.ToString().ToLower()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateDataEncryptionXml);
 
-                    XmlElement businessCertificateRecognizedIdXml = doc.CreateElement("Recognized"); //NOSONAR
-                    businessCertificateRecognizedIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.IsRecognized.ToString().ToLower()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateRecognizedIdXml);
+                    XmlElement businessCertificateRecognizedXml = doc.CreateElement("Recognized"); //NOSONAR
+                    businessCertificateRecognizedXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.IsRecognized.ToString().ToLower()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateRecognizedXml);
 
-                    XmlElement businessCertificateValidityIdXml = doc.CreateElement("Validity"); //NOSONAR
-                    businessCertificateValidityIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.Validity.ToString()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateValidityIdXml);
+                    XmlElement businessCertificateValidityXml = doc.CreateElement("Validity"); //NOSONAR
+                    businessCertificateValidityXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.Validity.ToString()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateValidityXml);
 
-                    XmlElement businessCertificateCertificateSerialNumberIdXml = doc.CreateElement("CertificateSerialNumber"); //NOSONAR
-                    businessCertificateCertificateSerialNumberIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.CertificateSerialNumber.ToString()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateCertificateSerialNumberIdXml);
+                    XmlElement businessCertificateCertificateSerialNumberXml = doc.CreateElement("CertificateSerialNumber"); //NOSONAR
+                    businessCertificateCertificateSerialNumberXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.CertificateSerialNumber.ToString()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateCertificateSerialNumberXml);
 
-                    XmlElement businessCertificateKeyUsageIdXml = doc.CreateElement("KeyUsage"); //NOSONAR
-                    businessCertificateKeyUsageIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.KeyUsage.ToString()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateKeyUsageIdXml);
+                    XmlElement businessCertificateKeyUsageXml = doc.CreateElement("KeyUsage"); //NOSONAR
+                    businessCertificateKeyUsageXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.KeyUsage.ToString()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateKeyUsageXml);
 
-                    XmlElement businessCertificateOCSPLocationIdXml = doc.CreateElement("OCSPLocation"); //NOSONAR
+                    XmlElement businessCertificateOCSPLocationXml = doc.CreateElement("OCSPLocation"); //NOSONAR
                     if (successReceipt.Documents[i].Signatures[j].BusinessCertificate.OCSPLocation != null)
-                        businessCertificateOCSPLocationIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.OCSPLocation.ToString()));
+                        businessCertificateOCSPLocationXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.OCSPLocation.ToString()));
                     else
-                        businessCertificateOCSPLocationIdXml.AppendChild(doc.CreateTextNode("OCSPLocation"));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateOCSPLocationIdXml);
+                        businessCertificateOCSPLocationXml.AppendChild(doc.CreateTextNode("OCSPLocation"));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateOCSPLocationXml);
 
-                    XmlElement businessCertificateCRLAddressIdXml = doc.CreateElement("CRLAddress"); //NOSONAR
-                    businessCertificateCRLAddressIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.CRLAddress.ToString()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateCRLAddressIdXml);
+                    XmlElement businessCertificateCRLAddressXml = doc.CreateElement("CRLAddress"); //NOSONAR
+                    businessCertificateCRLAddressXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.CRLAddress.ToString()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateCRLAddressXml);
 
-                    XmlElement businessCertificateThumbPrintIdXml = doc.CreateElement("ThumbPrint"); //NOSONAR
-                    businessCertificateThumbPrintIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.ThumbPrint.ToString()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateThumbPrintIdXml);
+                    XmlElement businessCertificateThumbPrintXml = doc.CreateElement("ThumbPrint"); //NOSONAR
+                    businessCertificateThumbPrintXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.ThumbPrint.ToString()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateThumbPrintXml);
 
-                    XmlElement businessCertificateCertificateQualificationTypeIdXml = doc.CreateElement("CertificateQualificationType"); //NOSONAR
-                    businessCertificateCertificateQualificationTypeIdXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.CertificateQualificationType.ToString()));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateCertificateQualificationTypeIdXml);
+                    XmlElement businessCertificateCertificateQualificationTypeXml = doc.CreateElement("CertificateQualificationType"); //NOSONAR
+                    businessCertificateCertificateQualificationTypeXml.AppendChild(doc.CreateTextNode(successReceipt.Documents[i].Signatures[j].BusinessCertificate.CertificateQualificationType.ToString()));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateCertificateQualificationTypeXml);
 
-                    XmlElement businessCertificateBinaryDataIdXml = doc.CreateElement("BinaryData"); //NOSONAR
-                    businessCertificateBinaryDataIdXml.AppendChild(doc.CreateTextNode(Convert.ToBase64String(successReceipt.Documents[i].Signatures[j].BusinessCertificate.BinaryData)));
-                    signatureBusinessCertificateXml.AppendChild(businessCertificateBinaryDataIdXml);
+                    XmlElement businessCertificateBinaryDataXml = doc.CreateElement("BinaryData"); //NOSONAR
+                    businessCertificateBinaryDataXml.AppendChild(doc.CreateTextNode(Convert.ToBase64String(successReceipt.Documents[i].Signatures[j].BusinessCertificate.BinaryData)));
+                    signatureBusinessCertificateXml.AppendChild(businessCertificateBinaryDataXml);
 
 
                     XmlElement signatureReceiverBusinessCertificateIdXml = doc.CreateElement("SignatureReceiverBusinessCertificateId"); //NOSONAR
