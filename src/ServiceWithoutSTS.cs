@@ -262,45 +262,45 @@ namespace PortableService
                     envelopeDocument.Signatures = new EntityList<Signature>();
                     for (int j = 0; j < signaturesListXml.GetElementsByTagName("SignatureReceiver").Count; j++)
                     {
-                        Signature signatureXml = new Signature();
+                        Signature signature = new Signature();
                         XmlElement signatureListItem = (XmlElement)signaturesListXml.GetElementsByTagName("SignatureReceiver")[j];
-                        signatureXml.FileId = signatureListItem.GetElementsByTagName("FileId")[0].InnerText;
-                        signatureXml.Hash = signatureListItem.GetElementsByTagName("Hash")[0].InnerText;
-                        signatureXml.HashSha1 = signatureListItem.GetElementsByTagName("HashSha1")[0].InnerText; 
-                        signatureXml.Name = signatureListItem.GetElementsByTagName("Name")[0].InnerText; 
-                        signatureXml.Storage = signatureListItem.GetElementsByTagName("Storage")[0].InnerText; 
-                        signatureXml.Id = Convert.ToInt64(signatureListItem.GetElementsByTagName("Id")[0].InnerText);
-                        signatureXml.IsTimeStamp = Convert.ToBoolean(signatureListItem.GetElementsByTagName("IsTimeStamp")[0].InnerText);
-                        signatureXml.SignedBy = signatureListItem.GetElementsByTagName("SignedBy")[0].InnerText; 
-                        signatureXml.HasEmbeddedSignature = Convert.ToBoolean(signatureListItem.GetElementsByTagName("HasEmbeddedSignature")[0].InnerText);
-                        if (signatureXml.HasEmbeddedSignature == true)
+                        signature.FileId = signatureListItem.GetElementsByTagName("FileId")[0].InnerText;
+                        signature.Hash = signatureListItem.GetElementsByTagName("Hash")[0].InnerText;
+                        signature.HashSha1 = signatureListItem.GetElementsByTagName("HashSha1")[0].InnerText; 
+                        signature.Name = signatureListItem.GetElementsByTagName("Name")[0].InnerText; 
+                        signature.Storage = signatureListItem.GetElementsByTagName("Storage")[0].InnerText; 
+                        signature.Id = Convert.ToInt64(signatureListItem.GetElementsByTagName("Id")[0].InnerText);
+                        signature.IsTimeStamp = Convert.ToBoolean(signatureListItem.GetElementsByTagName("IsTimeStamp")[0].InnerText);
+                        signature.SignedBy = signatureListItem.GetElementsByTagName("SignedBy")[0].InnerText; 
+                        signature.HasEmbeddedSignature = Convert.ToBoolean(signatureListItem.GetElementsByTagName("HasEmbeddedSignature")[0].InnerText);
+                        if (signature.HasEmbeddedSignature == true)
                         {
                             existsEmbedded = true;
                         }
 
                         XmlElement businessCertificate = (XmlElement)signatureListItem.GetElementsByTagName("BusinessCertificate")[0];
-                        signatureXml.BusinessCertificate = new Fenlalio.CommonLibrary.Entities.Certificatekb.BusinessCertificate();
-                        signatureXml.BusinessCertificate.Id = Convert.ToInt64(businessCertificate.GetElementsByTagName("Id")[0].InnerText);
-                        signatureXml.BusinessCertificate.Subject = businessCertificate.GetElementsByTagName("Subject")[0].InnerText;
-                        signatureXml.BusinessCertificate.Issuer = businessCertificate.GetElementsByTagName("Issuer")[0].InnerText;
-                        signatureXml.BusinessCertificate.ValidFrom = Convert.ToDateTime(businessCertificate.GetElementsByTagName("ValidFrom")[0].InnerText);
-                        signatureXml.BusinessCertificate.ValidTo = Convert.ToDateTime(businessCertificate.GetElementsByTagName("ValidTo")[0].InnerText);
-                        signatureXml.BusinessCertificate.RegisterUser = Convert.ToBoolean(businessCertificate.GetElementsByTagName("RegisterUser")[0].InnerText);
-                        signatureXml.BusinessCertificate.RegisterCompany = Convert.ToBoolean(businessCertificate.GetElementsByTagName("RegisterCompany")[0].InnerText);
-                        signatureXml.BusinessCertificate.AuthenticateUser = Convert.ToBoolean(businessCertificate.GetElementsByTagName("AuthenticateUser")[0].InnerText);
-                        signatureXml.BusinessCertificate.SignDocuments = Convert.ToBoolean(businessCertificate.GetElementsByTagName("SignDocuments")[0].InnerText);
-                        signatureXml.BusinessCertificate.SignDocumentsWithRepresentation = Convert.ToBoolean(businessCertificate.GetElementsByTagName("SignDocumentsWithRepresentation")[0].InnerText);
-                        signatureXml.BusinessCertificate.DataEncryption = Convert.ToBoolean(businessCertificate.GetElementsByTagName("DataEncryption")[0].InnerText);
-                        signatureXml.BusinessCertificate.IsRecognized = Convert.ToBoolean(businessCertificate.GetElementsByTagName("Recognized")[0].InnerText);
-                        signatureXml.BusinessCertificate.Validity = (ValidityEnum)Enum.Parse(typeof(ValidityEnum), businessCertificate.GetElementsByTagName("Validity")[0].InnerText);
-                        signatureXml.BusinessCertificate.CertificateSerialNumber = businessCertificate.GetElementsByTagName("CertificateSerialNumber")[0].InnerText;
-                        signatureXml.BusinessCertificate.KeyUsage = businessCertificate.GetElementsByTagName("KeyUsage")[0].InnerText;
-                        signatureXml.BusinessCertificate.CRLAddress = businessCertificate.GetElementsByTagName("CRLAddress")[0].InnerText;
-                        signatureXml.BusinessCertificate.ThumbPrint = businessCertificate.GetElementsByTagName("ThumbPrint")[0].InnerText;
-                        signatureXml.BusinessCertificate.CertificateQualificationType = (CertificateQualificationTypeEnum)Enum.Parse(typeof(CertificateQualificationTypeEnum), businessCertificate.GetElementsByTagName("CertificateQualificationType")[0].InnerText);
-                        signatureXml.BusinessCertificate.BinaryData = Convert.FromBase64String(businessCertificate.GetElementsByTagName("BinaryData")[0].InnerText);
+                        signature.BusinessCertificate = new Fenlalio.CommonLibrary.Entities.Certificatekb.BusinessCertificate();
+                        signature.BusinessCertificate.Id = Convert.ToInt64(businessCertificate.GetElementsByTagName("Id")[0].InnerText);
+                        signature.BusinessCertificate.Subject = businessCertificate.GetElementsByTagName("Subject")[0].InnerText;
+                        signature.BusinessCertificate.Issuer = businessCertificate.GetElementsByTagName("Issuer")[0].InnerText;
+                        signature.BusinessCertificate.ValidFrom = Convert.ToDateTime(businessCertificate.GetElementsByTagName("ValidFrom")[0].InnerText);
+                        signature.BusinessCertificate.ValidTo = Convert.ToDateTime(businessCertificate.GetElementsByTagName("ValidTo")[0].InnerText);
+                        signature.BusinessCertificate.RegisterUser = Convert.ToBoolean(businessCertificate.GetElementsByTagName("RegisterUser")[0].InnerText);
+                        signature.BusinessCertificate.RegisterCompany = Convert.ToBoolean(businessCertificate.GetElementsByTagName("RegisterCompany")[0].InnerText);
+                        signature.BusinessCertificate.AuthenticateUser = Convert.ToBoolean(businessCertificate.GetElementsByTagName("AuthenticateUser")[0].InnerText);
+                        signature.BusinessCertificate.SignDocuments = Convert.ToBoolean(businessCertificate.GetElementsByTagName("SignDocuments")[0].InnerText);
+                        signature.BusinessCertificate.SignDocumentsWithRepresentation = Convert.ToBoolean(businessCertificate.GetElementsByTagName("SignDocumentsWithRepresentation")[0].InnerText);
+                        signature.BusinessCertificate.DataEncryption = Convert.ToBoolean(businessCertificate.GetElementsByTagName("DataEncryption")[0].InnerText);
+                        signature.BusinessCertificate.IsRecognized = Convert.ToBoolean(businessCertificate.GetElementsByTagName("Recognized")[0].InnerText);
+                        signature.BusinessCertificate.Validity = (ValidityEnum)Enum.Parse(typeof(ValidityEnum), businessCertificate.GetElementsByTagName("Validity")[0].InnerText);
+                        signature.BusinessCertificate.CertificateSerialNumber = businessCertificate.GetElementsByTagName("CertificateSerialNumber")[0].InnerText;
+                        signature.BusinessCertificate.KeyUsage = businessCertificate.GetElementsByTagName("KeyUsage")[0].InnerText;
+                        signature.BusinessCertificate.CRLAddress = businessCertificate.GetElementsByTagName("CRLAddress")[0].InnerText;
+                        signature.BusinessCertificate.ThumbPrint = businessCertificate.GetElementsByTagName("ThumbPrint")[0].InnerText;
+                        signature.BusinessCertificate.CertificateQualificationType = (CertificateQualificationTypeEnum)Enum.Parse(typeof(CertificateQualificationTypeEnum), businessCertificate.GetElementsByTagName("CertificateQualificationType")[0].InnerText);
+                        signature.BusinessCertificate.BinaryData = Convert.FromBase64String(businessCertificate.GetElementsByTagName("BinaryData")[0].InnerText);
                        
-                        envelopeDocument.Signatures.Add(signatureXml);
+                        envelopeDocument.Signatures.Add(signature);
                     }
                 }
                 envelopeDocument.HasEmbeddedSignature = existsEmbedded;
