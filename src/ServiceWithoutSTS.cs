@@ -240,7 +240,7 @@ namespace PortableService
                 envelopeDocument.File = new Fenlalio.CommonLibrary.Entities.Documents.File();
                 envelopeDocument.File.Description = fileInfo.GetElementsByTagName("Description")[0].InnerText;
                 envelopeDocument.File.FileId = fileInfo.GetElementsByTagName("FileId")[0].InnerText;
-                envelopeDocument.File.Hash = fileInfo.GetElementsByTagName("Hash")[0].InnerText; ;
+                envelopeDocument.File.Hash = fileInfo.GetElementsByTagName("Hash")[0].InnerText;
                 envelopeDocument.File.HashSha1 = fileInfo.GetElementsByTagName("HashSha1")[0].InnerText;
                 envelopeDocument.File.Name = fileInfo.GetElementsByTagName("Name")[0].InnerText;
                 envelopeDocument.File.State = FileStateEnum.New;
