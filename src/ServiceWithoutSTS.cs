@@ -146,8 +146,7 @@ namespace PortableService
         public PrepareToUploadFileResp PrepareToUploadFile(String md5FileHash, String filename)
         {
             ClientFenlalioReceiver();
-            PrepareToUploadFileResp resp = new PrepareToUploadFileResp();
-            resp = client.PrepareToUploadFile(md5FileHash, filename);
+            PrepareToUploadFileResp resp = client.PrepareToUploadFile(md5FileHash, filename);
             return resp;
         }
 
@@ -1174,8 +1173,7 @@ namespace PortableService
             }
 
             SubmitProcedureResp resp = client.SubmitFenlalioPackage(Package.PackageReference);
-            string success = FenlalioReceiptToPortableXML(resp.ReceiptXML);
-            resp.ReceiptXML = success;
+            resp.ReceiptXML = FenlalioReceiptToPortableXML(resp.ReceiptXML);
             return resp;
         }
 
@@ -1215,11 +1213,8 @@ namespace PortableService
 
         public string GetProcedureRules(string reference)
         {
-            string rules = "";
-            ProcedureRules prRules = null;
-            prRules = FileFactory.GetProcedureConfiguration(reference);
-            rules = DeserializeObjects.SerializeObject(prRules);
-            return rules;
+            ProcedureRules prRules = FileFactory.GetProcedureConfiguration(reference);
+            return DeserializeObjects.SerializeObject(prRules);
         }
 
         public byte[] GetCertificateData(string procedureRequestUID)
@@ -1244,8 +1239,7 @@ namespace PortableService
         public List<DocumentRole> GetProcedureRoles(string reference)
         {
             List<DocumentRole> roles = new List<DocumentRole>();
-            ProcedureRules prRules = null;            
-            prRules = FileFactory.GetProcedureConfiguration(reference);
+            ProcedureRules prRules = FileFactory.GetProcedureConfiguration(reference);
             foreach (ContractDocumentRole role in prRules.Roles)
             {
                 DocumentRole r = new DocumentRole();
